@@ -146,6 +146,8 @@ public class MainController : MonoBehaviour {
 		toSwapHex.transform.parent = g_instance.gameObject.transform;
 
 		_prevTimeFPS = _prevTime = DateTime.Now;
+		// The dot's place in the scene, which a Standart game puts it back to
+		pandaDotDefaultPosition = pandaDotPref.transform.position;
 
 		_hexagonWays = new List <WayLine[]>();
 		_stageObjectsInfo = new List <HexagonInfo> ();
@@ -392,10 +394,6 @@ public class MainController : MonoBehaviour {
 								pandaFrom = Instantiate (pandaPref, new Vector3 (7.68f, -0.3f, 4.11f), Quaternion.identity) as GameObject;
 								pandaFrom.transform.Rotate (0, 240, 0);
 						}
-						// The default dot position is saved only when entering Lux, and Standart
-						// restores it; starting Standart before any Lux game restores
-						// Vector3.zero.
-						pandaDotDefaultPosition = pandaDotPref.transform.position;
 						pandaDotPref.transform.localScale = new Vector3(0.5f,1,0.5f);
 						pandaDotPref.transform.position = new Vector3(8.11f, 0.559f, 4.93f);
 						if (pandaTo == null) {
@@ -478,10 +476,10 @@ public class MainController : MonoBehaviour {
 						_prevTime = DateTime.Now;
 						TurnHexCW ();
 				}
-				// Holding the key repeats rotation every frame once 400 ms have passed since the
-				// press, because _prevTime is not reset here.
+				// Holding the key repeats the rotation every 400 ms.
 				if (_prevTime.AddMilliseconds (400) < DateTime.Now) {
 						TurnHexCW ();
+						_prevTime = DateTime.Now;
 				}
 	}
 
@@ -495,6 +493,7 @@ public class MainController : MonoBehaviour {
 				}
 				if (_prevTime.AddMilliseconds (400) < DateTime.Now) {
 						TurnHexCCW ();
+						_prevTime = DateTime.Now;
 				}
 	}
 
