@@ -148,7 +148,8 @@ public static class GameScene {
 		string[] words = line.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0)
 			return true;
-		float seconds = words.Length > 1 ? float.Parse (words[1], CultureInfo.InvariantCulture) : frameSeconds;
+		// Seconds of a key or a wait, or the X of a tap
+		float number = words.Length > 1 ? float.Parse (words[1], CultureInfo.InvariantCulture) : frameSeconds;
 		if (words[0] == "quit")
 			return false;
 		else if (words[0] == "standart")
@@ -156,17 +157,17 @@ public static class GameScene {
 		else if (words[0] == "lux")
 			game.StartGame ("Lux");
 		else if (words[0] == "wait")
-			Play (seconds);
+			Play (number);
 		else if (words[0] == "tap") {
 			Touch touch = new Touch ();
 			touch.phase = TouchPhase.Ended;
-			touch.position = new Vector2 (seconds, float.Parse (words[2], CultureInfo.InvariantCulture));
+			touch.position = new Vector2 (number, float.Parse (words[2], CultureInfo.InvariantCulture));
 			Input.touches = new Touch[] { touch };
 			Play (frameSeconds);
 			Input.touches = new Touch[0];
 		} else if (keys.ContainsKey (words[0])) {
 			Input.keysHeld.Add (keys[words[0]]);
-			Play (seconds);
+			Play (number);
 			Input.keysHeld.Clear ();
 		} else
 			Console.WriteLine ("unknown command: " + words[0]);
