@@ -63,7 +63,8 @@ public int AddMesh( GameObject go )
     // Ids start at 1 and only grow until Clear resets them, so ids may repeat after Clear.
     _curId++;
     tempComp = go.GetComponent( typeof( MeshFilter ) );
-    meshFilters.Add( _curId, tempComp );
+    // An object without a mesh filter has nothing to merge, so nothing is stored for it.
+    if( tempComp != null ) meshFilters.Add( _curId, tempComp );
     // Because of this reparenting, Clear destroys the object along with MainGo's other children.
     go.transform.parent = MainGo.transform;
     UpdateMeshes();

@@ -163,6 +163,8 @@ public class RulesTests {
 		Mesh merged = combiner.MainGo.GetComponent<MeshFilter> ().mesh;
 		GameObject a = Play.Piece ();
 		GameObject b = Play.Piece ();
+		// An object without a mesh filter adds nothing and breaks no later call.
+		combiner.AddMesh (new GameObject ());
 		int first = combiner.AddMesh (a);
 		combiner.AddMesh (b);
 		Assert.Equal (12, merged.vertexCount);
