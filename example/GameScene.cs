@@ -103,7 +103,7 @@ public static class GameScene {
 	}
 
 	// A blank stand-in for a model: a named object with a mesh and a renderer, no art.
-	static GameObject Placeholder (string name) {
+	public static GameObject Placeholder (string name) {
 		GameObject go = new GameObject ();
 		go.name = name;
 		(go.AddComponent (typeof (MeshFilter)) as MeshFilter).sharedMesh = new Mesh ();

@@ -57,13 +57,9 @@ static class Play {
 		Engine.Frame (GameScene.frameSeconds);
 	}
 
-	// A blank object with a mesh of 6 vertices and a renderer.
+	// A blank object with a mesh of 6 vertices and a renderer, as the scene's placeholders.
 	public static GameObject Piece () {
-		GameObject go = new GameObject ();
-		(go.AddComponent (typeof (MeshFilter)) as MeshFilter).sharedMesh = new Mesh ();
-		go.GetComponent<MeshFilter> ().sharedMesh.vertexCount = 6;
-		go.AddComponent (typeof (MeshRenderer));
-		return go;
+		return GameScene.Placeholder ("piece");
 	}
 
 	// Degrees between two rotations.
