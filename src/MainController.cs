@@ -165,7 +165,7 @@ public class MainController : MonoBehaviour {
 	}
 
 	//Очистка мешкомбинеров
-	private void CreateMeshCombiners()
+	private void ClearMeshCombiners()
 	{
 		// The combiners are created together in Start, so checking one covers all three.
 		if(_waysBgCombine != null)
@@ -359,7 +359,7 @@ public class MainController : MonoBehaviour {
 	public void StartGame(string gameMode)
 	{
 		canDoNextMove = false;
-		CreateMeshCombiners();
+		ClearMeshCombiners();
 		// Moves the sample way holder back to y = 0.
 		childWaysSample.transform.Translate (0, -childWaysSample.transform.position.y, 0);
 
