@@ -215,7 +215,7 @@ public class MainController : MonoBehaviour {
 	/// <summary>
 	/// Mirrors a side index across the 0–3 axis: 1 and 5 swap, 2 and 4 swap, 0 and 3 stay.
 	/// </summary>
-	private int GetSpecificRightIndex(int index)
+	private int GetMirroredSideIndex(int index)
 	{
 		switch (index) {
 		case 1:
@@ -241,39 +241,39 @@ public class MainController : MonoBehaviour {
 		tempHexagon [tempHexagon.Count - 1].transform.Rotate (0, 0, 180);
 		tempHexagon [tempHexagon.Count - 1].AddComponent(typeof(MeshCollider));
 
-		List<WayLine> ls = new List<WayLine> ();
+		List<WayLine> ways = new List<WayLine> ();
 
-		List<int> tCreatedIndex = new List<int> ();
+		List<int> usedSlots = new List<int> ();
 		// Each side of the hexagon has two endpoints, giving 12 slots numbered side*2 plus a 0 or
 		// 1 half; every path template uses two slots, so the loop keeps drawing random templates
 		// until the pair of slots it would occupy is still free.
 		for (int i = 0; i < 12; i++) {
-			bool g = true;
+			bool searching = true;
 
-			if(tCreatedIndex.Contains(i))
+			if(usedSlots.Contains(i))
 			continue;
 
-			while (g){
+			while (searching){
 				// If no template fits the remaining free slots this loop would not end; the
 				// templates built in CreateRelation always include one for any pair left.
 				int r = UnityEngine.Random.Range(0, _waysPref.Count);
 				if(i%2 == 0)
 				{
-					// For even slots the far end is mirrored through GetSpecificRightIndex before
+					// For even slots the far end is mirrored through GetMirroredSideIndex before
 					// rotating by i/2 sides, and its half is sideY; the mirrored copy is also
 					// flipped in scale and has sideY inverted below, so the stored WayLine matches
 					// what is drawn.
-					if(!tCreatedIndex.Contains((_waysPref[r].x + i/2) * 2) 
-					   && !tCreatedIndex.Contains((GetSpecificRightIndex(_waysPref[r].y)+i/2) % 6 * 2 + Convert.ToByte(_waysPref[r].sideY)))
+					if(!usedSlots.Contains((_waysPref[r].x + i/2) * 2) 
+					   && !usedSlots.Contains((GetMirroredSideIndex(_waysPref[r].y)+i/2) % 6 * 2 + Convert.ToByte(_waysPref[r].sideY)))
 					{
-						tCreatedIndex.Add( (_waysPref[r].x + i/2) * 2);
-						tCreatedIndex.Add((GetSpecificRightIndex(_waysPref[r].y)+i/2) % 6 * 2 + Convert.ToByte(_waysPref[r].sideY));
-						g = false;
+						usedSlots.Add( (_waysPref[r].x + i/2) * 2);
+						usedSlots.Add((GetMirroredSideIndex(_waysPref[r].y)+i/2) % 6 * 2 + Convert.ToByte(_waysPref[r].sideY));
+						searching = false;
 						tempHexagon.Add(CreateGameObject(x,y + 0.0005f * i,z, r));
-						ls.Add (_waysPref[r].Copy()); 
-						ls[ls.Count - 1].TurnCW(i/2);			
-						ls [ls.Count - 1].x = _waysPref [r].x + i / 2;
-						ls [ls.Count - 1].y = (GetSpecificRightIndex(_waysPref [r].y) + i / 2) % 6;
+						ways.Add (_waysPref[r].Copy()); 
+						ways[ways.Count - 1].TurnCW(i/2);			
+						ways [ways.Count - 1].x = _waysPref [r].x + i / 2;
+						ways [ways.Count - 1].y = (GetMirroredSideIndex(_waysPref [r].y) + i / 2) % 6;
 						tempHexagon [tempHexagon.Count - 1].transform.Rotate (0, i / 2 * 60, 0);
 						// A template whose ends are on the same side fills both halves of that
 						// side, so the odd slot after it is skipped.
@@ -283,25 +283,25 @@ public class MainController : MonoBehaviour {
 						}
 						else
 						{
-							ls[ls.Count - 1].sideX = true;
+							ways[ways.Count - 1].sideX = true;
 							tempHexagon [tempHexagon.Count - 1].transform.localScale = new Vector3(-hexagonScale.x,hexagonScale.y,hexagonScale.z);
-							ls[ls.Count - 1].sideY = !ls[ls.Count - 1].sideY;
+							ways[ways.Count - 1].sideY = !ways[ways.Count - 1].sideY;
 						}
 					}
 				}
 				else
 				{
-					if(!tCreatedIndex.Contains((_waysPref[r].x + i/2) * 2 + 1) 
-					   && !tCreatedIndex.Contains((_waysPref[r].y+i/2) % 6 * 2 + Convert.ToByte(!_waysPref[r].sideY)))
+					if(!usedSlots.Contains((_waysPref[r].x + i/2) * 2 + 1) 
+					   && !usedSlots.Contains((_waysPref[r].y+i/2) % 6 * 2 + Convert.ToByte(!_waysPref[r].sideY)))
 					{
-						tCreatedIndex.Add((_waysPref[r].x + i/2) * 2 + 1);
-						tCreatedIndex.Add((_waysPref[r].y+i/2) % 6 * 2 + Convert.ToByte(!_waysPref[r].sideY));
-						g = false;
+						usedSlots.Add((_waysPref[r].x + i/2) * 2 + 1);
+						usedSlots.Add((_waysPref[r].y+i/2) % 6 * 2 + Convert.ToByte(!_waysPref[r].sideY));
+						searching = false;
 						tempHexagon.Add (CreateGameObject(x,y + 0.0005f * i,z, r));
-						ls.Add (_waysPref[r].Copy()); 
-						ls[ls.Count - 1].TurnCW(i/2);			
-						ls [ls.Count - 1].x = _waysPref [r].x + i / 2;
-						ls [ls.Count - 1].y = (_waysPref [r].y + i / 2) % 6;
+						ways.Add (_waysPref[r].Copy()); 
+						ways[ways.Count - 1].TurnCW(i/2);			
+						ways [ways.Count - 1].x = _waysPref [r].x + i / 2;
+						ways [ways.Count - 1].y = (_waysPref [r].y + i / 2) % 6;
 						tempHexagon [tempHexagon.Count - 1].transform.Rotate (0, i / 2 * 60, 0);
 						if (_waysPref[r].x == _waysPref[r].y)
 						{
@@ -313,7 +313,7 @@ public class MainController : MonoBehaviour {
 		}
 		// The new way array is appended here and callers read it back as the last element;
 		// CreateSwapHex removes it again so only placed tiles stay in this list.
-		_hexagonWays.Add (ls.ToArray ());
+		_hexagonWays.Add (ways.ToArray ());
 
 		return tempHexagon;
 	}
